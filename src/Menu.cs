@@ -1,0 +1,14 @@
+using DG.Tweening;
+using UnityEngine;
+
+/// <summary>
+/// Placeholder component with no behaviour; nothing here affects play.
+/// </summary>
+public class Menu : MonoBehaviour {
+
+    void Start () {
+    }
+
+    void Update () {
+    }
+}
