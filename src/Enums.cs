@@ -1,0 +1,14 @@
+public enum MAP_STATE {
+	MENU,
+	WAIT,
+	MOVE,
+	SUCCESS,
+	FAIL,
+}
+
+public enum DIR {
+	LEFT,
+	RIGHT,
+	UP,
+	DOWN,
+}
