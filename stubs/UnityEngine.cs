@@ -227,8 +227,8 @@ namespace UnityEngine
             path = file;
             values = new Dictionary<string, string>();
             if (file != null && File.Exists(file))
-                foreach (string line in File.ReadAllLines(file))
-                    values[line.Substring(0, line.IndexOf('\t'))] = line.Substring(line.IndexOf('\t') + 1);
+                foreach (string[] pair in File.ReadAllLines(file).Select(line => line.Split('\t', 2)))
+                    values[pair[0]] = pair[1];
         }
 
         public static string GetString(string key) { return values.TryGetValue(key, out string v) ? v : ""; }
