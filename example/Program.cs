@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -19,6 +20,8 @@ public static class Program
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
             Act(line);
+            foreach (GameObject notice in new[] { GameController.Instance.lackGoldObj, GameController.Instance.commingObj }.Where(o => o.activeSelf))
+                Console.WriteLine("notice: " + notice.name);
             Engine.Run(2);
             Console.Write(Draw());
         }
@@ -129,14 +132,21 @@ public static class Program
         board.SendMessage("OnMouseUp");
     }
 
-    /// <summary>The screen: open popups, the HUD, the menu or result panel, and the board.</summary>
+    /// <summary>The screen: open popups by sprite name, the help icons and sound button while open, the HUD, the menu or result panel, and the board.</summary>
     public static string Draw()
     {
         GameController g = GameController.Instance;
         StringBuilder s = new StringBuilder();
         GameObject[] popups = { g.optionObject, g.resultObject, g.quitObject, g.restartObject, g.creditObject, g.helpObject, g.menuObject };
-        string open = string.Join(" ", popups.Where(p => p.activeSelf).Select(p => p.name));
+        string open = string.Join(" ", popups.Where(p => p.activeSelf).Select(p => p.GetComponent<tk2dSprite>().CurrentSprite.name));
         s.AppendLine("popups: " + (open.Length == 0 ? "none" : open));
+        if (g.helpObject.activeSelf)
+        {
+            List<tk2dSprite> icons = (List<tk2dSprite>)typeof(GameController).GetField("infoObjs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(g);
+            s.AppendLine("help: " + string.Join(", ", icons.Prepend(g.helpTitleSprite).Select(i => i.CurrentSprite.name)));
+        }
+        if (g.optionObject.activeSelf)
+            s.AppendLine("option: " + g.optionSoundObject.GetComponent<tk2dSprite>().CurrentSprite.name);
         s.AppendLine("score " + g.scoreText.text + " best " + g.bestScoreText.text + " gold " + g.goldText.text + " level " + g.levelSprite.CurrentSprite.name);
         if (g.menuObject.activeSelf)
             s.AppendLine("menu: " + (g.playSprite.gameObject.activeSelf ? g.playSprite.CurrentSprite.name : "-") + " "

@@ -32,6 +32,7 @@ namespace UnityEngine
                     break;
                 case "TryBuy":
                     string sku = (string)args[0];
+                    Console.WriteLine("[billing] " + (Paid.Contains(sku) ? "bought " : "unpaid ") + sku);
                     if (!Paid.Contains(sku))
                     {
                         Send("BillUtilPurchaseError", "unpaid " + sku);
