@@ -1457,8 +1457,10 @@ public class GameController : MonoBehaviour
 		int clipX = 0;
 		int clipY = 0;
 		
-		// A full-screen RGB texture with no mipmaps. It replaces any earlier shot, and the share
-		// handlers send nothing while it is still null.
+		// A full-screen RGB texture with no mipmaps. It replaces any earlier shot, which is
+		// destroyed first, and the share handlers send nothing while it is still null.
+		if (screenShot != null)
+			Destroy (screenShot);
 		screenShot = new Texture2D (clipWidth, clipHeight, TextureFormat.RGB24, false);
 		
 		// Read screen contents into the texture

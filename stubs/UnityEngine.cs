@@ -10,8 +10,12 @@ namespace UnityEngine
     public class Object
     {
         public string name { get; set; }
+        bool destroyed;
 
-        public static implicit operator bool(Object o) { return o != null; }
+        // A destroyed object reads false, as in the engine.
+        public static implicit operator bool(Object o) { return o != null && !o.destroyed; }
+
+        public static void Destroy(Object obj) { obj.destroyed = true; }
 
         // Clones a GameObject with copies of its components; each clone's Awake runs.
         public static Object Instantiate(Object original)

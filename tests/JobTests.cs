@@ -308,6 +308,13 @@ public class JobTests : GameTest
         Assert.Equal(new[] { "twitter", "facebook", "native" }, shared.Select(l => l.Split(' ', ']')[1]));
         Assert.All(shared, l => Assert.Contains("I scored 42 ", l));
         Assert.All(shared, l => Assert.EndsWith("(720x1280)", l));
+
+        // The next round's shot replaces the last one, which is released.
+        Texture2D first = game.screenShot;
+        Act("OnDarkClick");
+        EndRound();
+        Assert.False(first);
+        Assert.True(game.screenShot);
     }
 
     [Fact]
