@@ -28,7 +28,7 @@ public class AdsButton : MonoBehaviour {
 		float f = 0.5f;
 		if( Time.time > nextTime ) {
 			arrowObject.SetActive( !arrowObject.activeSelf );
-			nextTime += f;
+			nextTime = Time.time + f;
 		}
 	}
 
