@@ -65,6 +65,10 @@ public class RuntimeUtil : MonoBehaviour {
 			}		
 		} else {
 			root = JSON.Parse(optionStr);
+			foreach (KeyValuePair<int, string> pair in optionDict) {
+				if (root [pair.Value] == null)
+					Set (pair.Key, optionDefaultDict[pair.Key]);
+			}
 		}
 	}	
 	public void PlaySound(AudioClip clip) {

@@ -43,6 +43,10 @@ namespace SimpleJSON
             }
         }
 
+        // A missing key equals null, as the library's own nodes do.
+        public static bool operator ==(JSONNode a, object b) { return b == null ? (object)a == null || (object)a.parent != null : ReferenceEquals(a, b); }
+        public static bool operator !=(JSONNode a, object b) { return !(a == b); }
+
         public int AsInt
         {
             get
@@ -60,7 +64,7 @@ namespace SimpleJSON
 
         void Join()
         {
-            if (parent != null)
+            if ((object)parent != null)
                 parent[key] = this;
             parent = null;
         }
