@@ -152,8 +152,8 @@ public class GameController : MonoBehaviour
 		Map.Instance.ChangeStory();
 
 		GetComponent<AudioSource>().clip = bgs[themeIdx];
-		// Runtime slot 0 holds the sound flag, with 1 meaning on.
-		bool soundOn = RuntimeUtil.Instance.Get(0) == 1;
+		// The sound option is 1 when on.
+		bool soundOn = RuntimeUtil.Instance.Get(RuntimeUtil.OPT_SOUND) == 1;
 		if(soundOn)
 		{
 			GetComponent<AudioSource>().Play();
@@ -236,7 +236,7 @@ public class GameController : MonoBehaviour
 			popObj.SetActive(false); // init
 		}
 
-		bool isSoundOn = RuntimeUtil.Instance.Get(0) == 1;
+		bool isSoundOn = RuntimeUtil.Instance.Get(RuntimeUtil.OPT_SOUND) == 1;
 		// The option sound button is matched to the saved setting at startup.
 		optionSoundObject.GetComponent<tk2dSprite>().SetSprite(isSoundOn ? "button_sound_on" : "button_sound_off");
 	}
@@ -835,8 +835,8 @@ public class GameController : MonoBehaviour
 	
 	public void OnLangClick()
 	{
-		// Runtime slot 2 is the language. 0 becomes 1, and any other value becomes 0.
-		int lang = RuntimeUtil.Instance.Get(2);
+		// Language 0 becomes 1, and any other value becomes 0.
+		int lang = RuntimeUtil.Instance.Get(RuntimeUtil.OPT_LANG);
 		if(lang == 0)
 		{
 			lang = 1;
@@ -844,7 +844,7 @@ public class GameController : MonoBehaviour
 			lang = 0;
 		}
 		
-		RuntimeUtil.Instance.Set(2, lang);
+		RuntimeUtil.Instance.Set(RuntimeUtil.OPT_LANG, lang);
 
 		UpdateLang ();
 	}
@@ -853,7 +853,7 @@ public class GameController : MonoBehaviour
 	{
 		RuntimeUtil.Instance.PlaySound(soundButton);
 
-		bool isSoundOn = RuntimeUtil.Instance.Get(0) == 1;
+		bool isSoundOn = RuntimeUtil.Instance.Get(RuntimeUtil.OPT_SOUND) == 1;
 		
 		isSoundOn = !isSoundOn;
 		
@@ -867,11 +867,11 @@ public class GameController : MonoBehaviour
 			GetComponent<AudioSource>().Stop();
 		}
 		
-		RuntimeUtil.Instance.Set(0, isSoundOn ? 1 : 0);
+		RuntimeUtil.Instance.Set(RuntimeUtil.OPT_SOUND, isSoundOn ? 1 : 0);
 		
 		optionSoundObject.GetComponent<tk2dSprite>().SetSprite(isSoundOn ? "button_sound_on" : "button_sound_off");
 
-		int lang = RuntimeUtil.Instance.Get(2);
+		int lang = RuntimeUtil.Instance.Get(RuntimeUtil.OPT_LANG);
 		// Setting the sound sprite drops the language suffix, so it is applied again.
 		UpdateLangSprite (lang, optionSoundObject);
 	}
@@ -1101,7 +1101,7 @@ public class GameController : MonoBehaviour
 			{
 				menuGoldSprite.SetSprite("icon_cash");
 				
-				int lang = RuntimeUtil.Instance.Get(2);
+				int lang = RuntimeUtil.Instance.Get(RuntimeUtil.OPT_LANG);
 				if(lang == 0){
 					menuGoldText.text = "$1";
 				}else{
@@ -1524,7 +1524,7 @@ public class GameController : MonoBehaviour
 
 	void UpdateLang()
 	{
-		int lang = RuntimeUtil.Instance.Get(2);
+		int lang = RuntimeUtil.Instance.Get(RuntimeUtil.OPT_LANG);
 		
 		Util.d ("UpdateLang " + lang);
 
