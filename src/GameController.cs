@@ -630,7 +630,7 @@ public class GameController : MonoBehaviour
 		{
 			infoObjs = new List<tk2dSprite>();
 			int colCnt = 4;
-			for(int i = 0; i < 12; i++)
+			for(int i = 0; i < Map.MAX_NUM; i++)
 			{
 				GameObject obj = new GameObject("unit");
 				tk2dSprite mesh = obj.AddComponent<tk2dSprite>();
@@ -644,7 +644,7 @@ public class GameController : MonoBehaviour
 				infoObjs.Add(mesh);
 			}
 		}
-		for(int i = 0; i < 12; i++)
+		for(int i = 0; i < Map.MAX_NUM; i++)
 		{
 			tk2dSprite mesh = infoObjs[i];
 
@@ -981,7 +981,7 @@ public class GameController : MonoBehaviour
 		playSprite.SetSprite("play");
 		User.Instance.themeOpen[_themeIdx] = 1;
 		menuGoldSprite.gameObject.SetActive(false);
-		menuLevelText.text = string.Format("{0}/{1}", User.Instance.maxLevels[_themeIdx], 12);
+		menuLevelText.text = string.Format("{0}/{1}", User.Instance.maxLevels[_themeIdx], Map.MAX_NUM);
 		
 		banners[_themeIdx].UpdateTheme ();
 		if(AndroidHub.Instance)
@@ -996,7 +996,7 @@ public class GameController : MonoBehaviour
 		playSprite.SetSprite("play");
 		User.Instance.themeOpen[_themeIdx] = 1;
 		menuGoldSprite.gameObject.SetActive(false);
-		menuLevelText.text = string.Format("{0}/{1}", User.Instance.maxLevels[_themeIdx], 12);
+		menuLevelText.text = string.Format("{0}/{1}", User.Instance.maxLevels[_themeIdx], Map.MAX_NUM);
 
 		banners[_themeIdx].UpdateTheme ();
 		if(AndroidHub.Instance)
@@ -1087,7 +1087,7 @@ public class GameController : MonoBehaviour
 			playSprite.gameObject.SetActive(true);
 			playSprite.SetSprite("play");
 			menuLevelText.gameObject.SetActive(true);
-			menuLevelText.text = string.Format("{0}/{1}", User.Instance.maxLevels[themeIdx], 12);
+			menuLevelText.text = string.Format("{0}/{1}", User.Instance.maxLevels[themeIdx], Map.MAX_NUM);
 		}
 		else
 		{
