@@ -718,9 +718,9 @@ public class Map : MonoBehaviour {
     {
         // Coin values 1, 2 and 3 pay 1, 3 and 5 gold; any other value also pays 5.
         int gold = 0;
-        if (val == 1) gold = 1;
-        else if (val == 2) gold = 3;
-        else gold = 5;
+        if (val == 1) gold = GameConfig.GOLD_1;
+        else if (val == 2) gold = GameConfig.GOLD_2;
+        else gold = GameConfig.GOLD_3;
 
         mapGold += gold;
         User.Instance.AddGold(gold);
