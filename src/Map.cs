@@ -241,10 +241,8 @@ public class Map : MonoBehaviour {
 
     void ShowMergeFx(Tile tile)
     {
-        tk2dSpriteAnimator ani;
-        foreach (tk2dSpriteAnimator a in mergeAnims)
+        foreach (tk2dSpriteAnimator ani in mergeAnims)
         {
-            ani = a;
             if (!ani.gameObject.activeSelf)
             {
                 ani.gameObject.SetActive(true);
@@ -596,13 +594,11 @@ public class Map : MonoBehaviour {
         {
         }
 
-        Tile[,] array = this.cells;
-
-        for (int i = 0; i < array.GetLength(0); i++)
+        for (int i = 0; i < height; i++)
         {
-            for (int j = 0; j < array.GetLength(1); j++)
+            for (int j = 0; j < width; j++)
             {
-                Tile unit = array[i, j];
+                Tile unit = cells[i, j];
                 // Clears every merge flag before this move.
                 unit.Prepare();
             }
@@ -671,13 +667,11 @@ public class Map : MonoBehaviour {
     void UpdateUI()
     {
         int max = 0;
-        Tile unit;
-        Tile[,] array = this.cells;
-        for (int i = 0; i < array.GetLength(0); i++)
+        for (int i = 0; i < height; i++)
         {
-            for (int j = 0; j < array.GetLength(1); j++)
+            for (int j = 0; j < width; j++)
             {
-                unit = array[i, j];
+                Tile unit = cells[i, j];
                 if(max < unit.val)
                 {
                     max = unit.val;
