@@ -1241,8 +1241,7 @@ public class GameController : MonoBehaviour
 
 	public static bool IsAuthenticated {
 		get {
-			bool result = Social.Active.localUser.authenticated;
-			return result;
+			return Social.Active.localUser.authenticated;
 		}
 	}
 
