@@ -5,12 +5,12 @@ public class Banner : MonoBehaviour {
 	public GameObject borderObj;
 	public GameObject infoObj;
 	public tk2dSprite spr;
-	string name;
+	string spriteName;
 
 	public void Init() {
 		spr = GetComponent<tk2dSprite>();
-		if( name == null )
-			name = spr.GetCurrentSpriteDef().name;
+		if( spriteName == null )
+			spriteName = spr.GetCurrentSpriteDef().name;
 		UpdateTheme ();
 	}
 	void Update () {
@@ -21,9 +21,9 @@ public class Banner : MonoBehaviour {
 		if (themeIdx == -1)
 			return;
 		if (User.Instance.themeOpen [themeIdx] == 1) {
-			spr.SetSprite (name);
+			spr.SetSprite (spriteName);
 		} else {
-			spr.SetSprite (name+" 1");
+			spr.SetSprite (spriteName+" 1");
 		}
 	}
 
