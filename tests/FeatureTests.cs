@@ -7,7 +7,7 @@ using GooglePlayGames;
 using UnityEngine;
 using Xunit;
 
-public class JobTests : GameTest
+public class FeatureTests : GameTest
 {
     [Fact]
     public void StartOpensTheMenuOnTheSavedThemeAndUnlocksOwnedSkus()
